@@ -1,0 +1,12 @@
+namespace UAEOffersApp.Common
+{
+    /// <summary>
+    /// Event name and description passed to analytics through MessagingCenter.
+    /// </summary>
+    public class AnlyticsEvent
+    {
+        public string Event { get; set; }
+
+        public string Description { get; set; }
+    }
+}
