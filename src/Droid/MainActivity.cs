@@ -11,6 +11,7 @@ using UAEOffersApp.Common;
 using UAEOffersApp.Pages;
 using UAEOffersApp.ViewModels;
 using Android.Runtime;
+using PushNotification.Plugin;
 
 namespace UAEOffersApp.Droid
 {
@@ -50,6 +51,7 @@ namespace UAEOffersApp.Droid
             // Ads are initialised before LoadApplication, so pages can request ads as soon as they
             // appear.
             MobileAds.Initialize(ApplicationContext, Constants.AdMob_AppId);
+            CrossPushNotification.Initialize<CrossPushNotificationListener>(Constants.Push_SenderId);
 
             LoadApplication(formssApp);
             SubscribeAnlyticsEvents();
@@ -117,7 +119,19 @@ namespace UAEOffersApp.Droid
               bundle.PutString(FirebaseAnalytics.Param.ItemId, "Test");
               bundle.PutString(FirebaseAnalytics.Param.ItemName, args.Event);
               bundle.PutString(FirebaseAnalytics.Param.Content, args.Description);
+              firebaseAnalytics.LogEvent(FirebaseAnalytics.Event.SelectContent, bundle);
           });
+        }
+
+        /// <summary>
+        /// On the home page at the root of the detail stack the user is asked before the app closes.
+        /// </summary>
+        public override async void OnBackPressed()
+        {
+            if (Xamarin.Forms.Application.Current.MainPage is RootPage root && root.Detail.Navigation.NavigationStack.Count == 1
+                && await root.CustomBackButtonActionMethod())
+                return;
+            base.OnBackPressed();
         }
 
     }

@@ -141,7 +141,7 @@ namespace Phone
                     return;
                 case WebView web when web.Source is HtmlWebViewSource source:
                     var html = Regex.Replace(source.Html ?? "", "<(head|style|script)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                    lines.AddRange(Regex.Matches(html, "<img[^>]*src=\"([^\"]*)\"").Select(m => "[image] " + m.Groups[1].Value));
+                    lines.AddRange(Regex.Matches(html, "<img[^>]*?src=\"([^\"]*)\"(?:[^>]*?style=\"([^\"]*)\")?").Select(m => $"[image] {m.Groups[1].Value} {m.Groups[2].Value}".TrimEnd()));
                     lines.AddRange(Regex.Matches(html, "<a[^>]*href=\"([^\"]*)\"").Select(m => "[link] " + m.Groups[1].Value));
                     var body = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), "\\s+", " ")).Trim();
                     lines.Add("[web] " + body);
