@@ -96,7 +96,7 @@ namespace Phone
         /// A loopback port that nothing listens on. RequestHelper takes a failure whose message holds
         /// "400" for WordPress's bad-request answer, and a refused connection names the port.
         /// </summary>
-        static int ClosedPort()
+        public static int ClosedPort()
         {
             while (true)
             {

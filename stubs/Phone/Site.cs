@@ -2,6 +2,7 @@
 // answered from a data file on 127.0.0.1. The phone's HTTP proxy points here, so the app's own URLs
 // arrive unchanged, whatever host they name.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -31,6 +32,9 @@ namespace Phone
         }
 
         public int Port { get; }
+
+        /// <summary>The device tokens saved on the push server, with their device type.</summary>
+        public ConcurrentDictionary<string, string> Tokens { get; } = new ConcurrentDictionary<string, string>();
 
         public void Dispose() => listener.Stop();
 
@@ -93,6 +97,7 @@ namespace Phone
             }
             if (Regex.IsMatch(path, "/push/+savetoken$"))
             {
+                Tokens[query["device_token"]] = query["device_type"];
                 Console.WriteLine($"[site] saved token {query["device_token"]} for {query["device_type"]}");
                 return (200, "{\"success\":true}");
             }
