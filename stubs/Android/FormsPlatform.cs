@@ -36,8 +36,6 @@ namespace Xamarin.Forms
     {
         public static Context Context { get; private set; }
 
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
@@ -46,7 +44,6 @@ namespace Xamarin.Forms
             DependencyService.Register<SystemResourcesProvider>();
             // Finds the [assembly: ExportRenderer] and [assembly: Dependency] types of the loaded assemblies.
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         class SystemResourcesProvider : ISystemResourcesProvider

@@ -166,13 +166,9 @@ namespace Android.Views
 
         public class LayoutParams
         {
-            public const int MatchParent = -1;
             public const int WrapContent = -2;
 
-            public LayoutParams(int width, int height) { Width = width; Height = height; }
-
-            public int Width { get; }
-            public int Height { get; }
+            public LayoutParams(int width, int height) { }
         }
     }
 }

@@ -81,14 +81,14 @@ namespace Phone
                     if (!Screen.Show())
                         break;
                 }
-                Console.WriteLine(Device.Print(Screen.TopPage));
+                Console.WriteLine(User.Print(Screen.TopPage));
                 string command = null;
                 while (!commands.IsCompleted && !commands.TryTake(out command, 0))
                     MainThread.RunOne(50);
                 if (command == null || command.Trim() == "quit")
                     return 0;
                 Console.WriteLine("> " + command);
-                Device.Run(activity, command.Trim());
+                User.Run(activity, command.Trim());
             }
         }
 
@@ -111,7 +111,7 @@ namespace Phone
     }
 
     /// <summary>What a person sees of the page on top, and what a touch does to it.</summary>
-    public static class Device
+    public static class User
     {
         public static string Print(Page page)
         {
