@@ -85,7 +85,10 @@ namespace Android.Content.PM
     {
         static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
 
-        internal XDocument Manifest => XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+        static readonly Lazy<XDocument> manifest =
+            new Lazy<XDocument>(() => XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")));
+
+        internal XDocument Manifest => manifest.Value;
 
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
