@@ -205,12 +205,24 @@ namespace Phone
                     yield return inner;
         }
 
+        /// <summary>What a command looks for and the page on top hasn't.</summary>
+        sealed class Missing : Exception
+        {
+            public Missing(string message) : base(message) { }
+        }
+
+        static T One<T>(Element element) where T : Element =>
+            Find<T>(element).FirstOrDefault() ?? throw new Missing($"no {typeof(T).Name} on this page");
+
         static T Pick<T>(IEnumerable<T> items, string key, Func<T, string> text)
         {
             var list = items.ToList();
-            return int.TryParse(key, out var n)
-                ? list.ElementAtOrDefault(n - 1)
-                : list.FirstOrDefault(item => text(item)?.Contains(key, StringComparison.OrdinalIgnoreCase) == true);
+            var index = int.TryParse(key, out var n)
+                ? n - 1
+                : list.FindIndex(item => text(item)?.Contains(key, StringComparison.OrdinalIgnoreCase) == true);
+            if (index < 0 || index >= list.Count)
+                throw new Missing($"no \"{key}\" on this page");
+            return list[index];
         }
 
         public static void Run(Activity activity, string command)
@@ -219,56 +231,63 @@ namespace Phone
             var key = parts.Length > 1 ? parts[1] : "";
             var root = Xamarin.Forms.Application.Current.MainPage as MasterDetailPage;
             var page = Screen.TopPage;
-            switch (parts[0])
+            try
             {
-                case "menu":
-                    root.IsPresented = true;
-                    if (key.Length > 0)
-                        Select(Find<ListView>(root.Master).First(), key);
-                    break;
-                case "tap":
-                    Select(Find<ListView>(page).First(), key);
-                    break;
-                case "header":
-                    var list = Find<ListView>(page).First();
-                    var group = Pick(Rows(list).Where(r => r.Header).ToList(), key, r => r.Text).Item;
-                    var header = Cell(list, list.GroupHeaderTemplate, group);
-                    var view = Find<View>(((ViewCell)header).View).First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
-                    view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
-                    break;
-                case "scroll":
-                    var feed = Find<ListView>(page).First();
-                    foreach (var (_, item, _) in Rows(feed).Where(r => !r.Header).ToList())
-                        feed.SendCellAppearing(Cell(feed, feed.ItemTemplate, item));
-                    break;
-                case "pull":
-                    Find<ListView>(page).First().BeginRefresh();
-                    break;
-                case "toolbar":
-                    ((IMenuItemController)Pick(page.ToolbarItems, key, ToolbarName)).Activate();
-                    break;
-                case "button":
-                    ((IButtonController)Pick(Find<Button>(page), key, ButtonName)).SendClicked();
-                    break;
-                case "link":
-                    var web = Find<WebView>(page).First();
-                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = key }, key);
-                    ((IWebViewController)web).SendNavigating(navigating);
-                    if (!navigating.Cancel)
-                        ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, navigating.Source, key, WebNavigationResult.Success));
-                    break;
-                case "back":
-                    activity.OnBackPressed();
-                    break;
-                case "yes":
-                case "no":
-                    Screen.Answer(parts[0] == "yes");
-                    break;
-                case "screen":
-                    break;
-                default:
-                    Console.WriteLine("[phone] commands: menu [TITLE], tap N|TEXT, header N|TEXT, scroll, pull, toolbar N|TEXT, button TEXT, link URL, back, yes, no, screen, quit");
-                    break;
+                switch (parts[0])
+                {
+                    case "menu":
+                        root.IsPresented = true;
+                        if (key.Length > 0)
+                            Select(One<ListView>(root.Master), key);
+                        break;
+                    case "tap":
+                        Select(One<ListView>(page), key);
+                        break;
+                    case "header":
+                        var list = One<ListView>(page);
+                        var group = Pick(Rows(list).Where(r => r.Header).ToList(), key, r => r.Text).Item;
+                        var header = Cell(list, list.GroupHeaderTemplate, group);
+                        var view = Find<View>(((ViewCell)header).View).First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+                        view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+                        break;
+                    case "scroll":
+                        var feed = One<ListView>(page);
+                        foreach (var (_, item, _) in Rows(feed).Where(r => !r.Header).ToList())
+                            feed.SendCellAppearing(Cell(feed, feed.ItemTemplate, item));
+                        break;
+                    case "pull":
+                        One<ListView>(page).BeginRefresh();
+                        break;
+                    case "toolbar":
+                        ((IMenuItemController)Pick(page.ToolbarItems, key, ToolbarName)).Activate();
+                        break;
+                    case "button":
+                        ((IButtonController)Pick(Find<Button>(page), key, ButtonName)).SendClicked();
+                        break;
+                    case "link":
+                        var web = One<WebView>(page);
+                        var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = key }, key);
+                        ((IWebViewController)web).SendNavigating(navigating);
+                        if (!navigating.Cancel)
+                            ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, navigating.Source, key, WebNavigationResult.Success));
+                        break;
+                    case "back":
+                        activity.OnBackPressed();
+                        break;
+                    case "yes":
+                    case "no":
+                        Screen.Answer(parts[0] == "yes");
+                        break;
+                    case "screen":
+                        break;
+                    default:
+                        Console.WriteLine("[phone] commands: menu [TITLE], tap N|TEXT, header N|TEXT, scroll, pull, toolbar N|TEXT, button TEXT, link URL, back, yes, no, screen, quit");
+                        break;
+                }
+            }
+            catch (Missing missing)
+            {
+                Console.WriteLine("[phone] " + missing.Message);
             }
         }
 
