@@ -203,6 +203,41 @@ namespace UAEOffersApp.Tests
             Assert.Equal(loads, main.IsBusy);
         }
 
+        /// <summary>The proxy the requests go through, noting each address as it is sent.</summary>
+        sealed class SentRequests : IWebProxy
+        {
+            readonly IWebProxy proxy = HttpClient.DefaultProxy;
+            public readonly System.Collections.Concurrent.ConcurrentQueue<Uri> Sent = new System.Collections.Concurrent.ConcurrentQueue<Uri>();
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { Sent.Enqueue(destination); return proxy.GetProxy(destination); }
+            public bool IsBypassed(Uri host) => false;
+        }
+
+        [Fact]
+        public void PostsOfAFetchStartedBeforeTheFilterChangedAreDropped()
+        {
+            var main = App.Locator.Main;
+            var requests = new SentRequests();
+            HttpClient.DefaultProxy = requests;
+            try
+            {
+                main.InitializeCategoryFilter(new Category { Id = 2, Name = "Cricket" });
+                // The user goes home while Cricket's posts are on their way.
+                SpinWait.SpinUntil(() => requests.Sent.Any(uri => uri.Query.Contains("categories=2")), 30000);
+                main.RefreshHomePage();
+                AppFixture.RunMainThreadUntil(() => !main.IsBusy && main.Posts.Any(p => p.Id == 209));
+                var settled = DateTime.UtcNow.AddSeconds(1);
+                AppFixture.RunMainThreadUntil(() => DateTime.UtcNow > settled && !App.Locator.CategoryPageVm.IsBusy);
+            }
+            finally
+            {
+                HttpClient.DefaultProxy = new WebProxy("127.0.0.1", app.Site.Port);
+            }
+
+            Assert.Equal("Latest News", main.Title);
+            Assert.Equal(Enumerable.Range(201, 10).Select(id => (long)id), main.Posts.Select(p => p.Id));
+        }
+
         [Fact]
         public async Task PostsHaveDecodedTitlesAndADefaultImageWhenTheSiteHasNone()
         {

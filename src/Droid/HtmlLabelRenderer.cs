@@ -17,7 +17,7 @@ namespace UAEOffersApp.Droid
         {
             base.OnElementChanged(e);
             // Control is null until the native view exists, hence the null-conditional calls.
-            Control?.SetText(Html.FromHtml(Element.Text), Android.Widget.TextView.BufferType.Spannable);
+            Control?.SetText(Html.FromHtml(Element.Text ?? string.Empty), Android.Widget.TextView.BufferType.Spannable);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -28,7 +28,7 @@ namespace UAEOffersApp.Droid
             // markup.
             if (e.PropertyName == Label.TextProperty.PropertyName)
             {
-                Control?.SetText(Html.FromHtml(Element.Text), Android.Widget.TextView.BufferType.Spannable);
+                Control?.SetText(Html.FromHtml(Element.Text ?? string.Empty), Android.Widget.TextView.BufferType.Spannable);
             }
         }
     }

@@ -174,10 +174,10 @@ namespace UAEOffersApp.Helpers
             await RequestHelper.ExecuteRequest(
                 string.Format("{0}/savetoken?device_token={1}&device_type={2}&channels_id={3}&device_info={4}",
                     "http://offers.example/push/",
-                    token,
+                    Uri.EscapeDataString(token),
                     tokenDeviceType,
                     Channels,
-                    deviceName), false);
+                    Uri.EscapeDataString(deviceName)), false);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace UAEOffersApp.Helpers
         {
             try
             {
-                var http = new HttpClient();
+                using var http = new HttpClient();
                 var response = await http.GetStringAsync(url);
 
                 if (string.IsNullOrEmpty(response))

@@ -26,6 +26,11 @@ namespace UAEOffersApp.ViewModels
         /// 2.
         /// </summary>
         private int nextPageNumber = 0;
+
+        /// <summary>
+        /// Counts the lists Initialize has started, so a fetch begun for an earlier one is dropped.
+        /// </summary>
+        private int listNumber = 0;
         #endregion
 
         #region Public Properties
@@ -54,6 +59,7 @@ namespace UAEOffersApp.ViewModels
             IsBusy = true;
             nextPageNumber = 0;
             Posts.Clear();
+            listNumber++;
             SetTitle();
             // Fire-and-forget: Initialize returns before posts arrive, and IsBusy is cleared later
             // on the main thread.
@@ -68,13 +74,18 @@ namespace UAEOffersApp.ViewModels
 
         private async void FetchOffersFromServer(int pageNumber = 1)
         {
+            var list = listNumber;
             List<Post> result = await RequestHelper.GetPosts(pageNumber, selectedCategory);
+            if (list != listNumber)
+                return;
             // Set right after the request, before posts are added, so a quick second FetchNextPage
             // asks for the following page.
             nextPageNumber = pageNumber + 1;
             // ObservableCollection bound to UI must be changed on the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {
+                if (list != listNumber)
+                    return;
                 foreach (var item in result)
                 {
                     // Contains uses Post.Equals, so a post already shown from an earlier page is

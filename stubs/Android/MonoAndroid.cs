@@ -218,6 +218,6 @@ namespace Android.Text
 
         /// <summary>The text of the markup: tags dropped, entities decoded.</summary>
         public static ISpanned FromHtml(string source) =>
-            new Spanned(System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(source ?? "", "<[^>]*>", "")));
+            new Spanned(System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(source, "<[^>]*>", "")));
     }
 }
