@@ -217,6 +217,7 @@ namespace UAEOffersApp.Tests
         public void PostsOfAFetchStartedBeforeTheFilterChangedAreDropped()
         {
             var main = App.Locator.Main;
+            var proxy = HttpClient.DefaultProxy;
             var requests = new SentRequests();
             HttpClient.DefaultProxy = requests;
             try
@@ -231,7 +232,7 @@ namespace UAEOffersApp.Tests
             }
             finally
             {
-                HttpClient.DefaultProxy = new WebProxy("127.0.0.1", app.Site.Port);
+                HttpClient.DefaultProxy = proxy;
             }
 
             Assert.Equal("Latest News", main.Title);
