@@ -54,7 +54,7 @@ namespace UAEOffersApp.Droid
             CrossPushNotification.Initialize<CrossPushNotificationListener>(Constants.Push_SenderId);
 
             LoadApplication(formssApp);
-            SubscribeAnlyticsEvents();
+            SubscribeAnalyticsEvents();
             MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "InvokeShare", (sender, args) =>
             {
                 ShareTask task = new ShareTask();
@@ -109,11 +109,11 @@ namespace UAEOffersApp.Droid
             });
         }
 
-        private void SubscribeAnlyticsEvents()
+        private void SubscribeAnalyticsEvents()
         {
             // Builds the analytics bundle from the event name and description; the item id is
             // always "Test".
-            MessagingCenter.Subscribe<MainViewModel, AnlyticsEvent>(this, "Anlytics", (sender, args) =>
+            MessagingCenter.Subscribe<MainViewModel, AnalyticsEvent>(this, "Analytics", (sender, args) =>
           {
               Bundle bundle = new Bundle();
               bundle.PutString(FirebaseAnalytics.Param.ItemId, "Test");

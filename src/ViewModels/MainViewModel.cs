@@ -127,12 +127,12 @@ namespace UAEOffersApp.ViewModels
         }
 
         public bool IsInHomePageContent()=> selectedCategory == null;
-        public void SendEvent(string EventArgs, string discription)
+        public void SendEvent(string eventName, string description)
         {
-            var anlyticsEvent = new AnlyticsEvent();
-            anlyticsEvent.Event = EventArgs;
-            anlyticsEvent.Description = discription;
-            MessagingCenter.Send(this, "Anlytics", anlyticsEvent);
+            var analyticsEvent = new AnalyticsEvent();
+            analyticsEvent.Event = eventName;
+            analyticsEvent.Description = description;
+            MessagingCenter.Send(this, "Analytics", analyticsEvent);
         }
     }
 }

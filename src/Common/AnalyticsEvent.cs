@@ -3,7 +3,7 @@ namespace UAEOffersApp.Common
     /// <summary>
     /// Event name and description passed to analytics through MessagingCenter.
     /// </summary>
-    public class AnlyticsEvent
+    public class AnalyticsEvent
     {
         public string Event { get; set; }
 
