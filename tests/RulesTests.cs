@@ -170,8 +170,8 @@ namespace UAEOffersApp.Tests
             var details = new OfferDetailsPageViewModel();
             var sent = new List<string>();
             var subscriber = new object();
-            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(subscriber, "InitilizeFUllScreenAd", (sender, _) => { if (sender == details) sent.Add("load"); });
-            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(subscriber, "FUllScreenAd", (sender, _) => { if (sender == details) sent.Add("show"); });
+            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(subscriber, "InitializeFullScreenAd", (sender, _) => { if (sender == details) sent.Add("load"); });
+            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(subscriber, "FullScreenAd", (sender, _) => { if (sender == details) sent.Add("show"); });
 
             for (var opening = 1; opening <= 9; opening++)
             {

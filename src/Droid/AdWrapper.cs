@@ -8,7 +8,7 @@ namespace UAEOffersApp.Droid
         /// <summary>
         /// Creates the interstitial without loading it; call CustomBuild or LoadAd afterwards.
         /// </summary>
-        public static InterstitialAd ConstructFullPageAdd(Context con, string UnitID)
+        public static InterstitialAd ConstructFullPageAd(Context con, string UnitID)
         {
             return new InterstitialAd(con)
             {

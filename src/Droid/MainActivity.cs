@@ -19,7 +19,7 @@ namespace UAEOffersApp.Droid
          | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : FormsAppCompatActivity
     {
-        FullScreenAdListener intlistener;
+        FullScreenAdListener fullScreenAdListener;
         FirebaseAnalytics firebaseAnalytics;
         InterstitialAd fullScreenAd;
         protected override void OnCreate(Bundle bundle)
@@ -61,16 +61,16 @@ namespace UAEOffersApp.Droid
                 task.Show("Share Minonex article", args, "");
             });
 
-            // Shows the interstitial prepared by "InitilizeFUllScreenAd"; with none prepared,
+            // Shows the interstitial prepared by "InitializeFullScreenAd"; with none prepared,
             // nothing happens.
-            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "FUllScreenAd", (sender, args) =>
+            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "FullScreenAd", (sender, args) =>
             {
-                if (fullScreenAd == null || intlistener == null)
+                if (fullScreenAd == null || fullScreenAdListener == null)
                     return;
 
                 // The handlers are added on each message and never removed, so repeated messages
                 // stack them on the same listener.
-                intlistener.AdOpened += () =>
+                fullScreenAdListener.AdOpened += () =>
                 {
                     // Clearing the field once the ad opens means later messages return early until
                     // a new ad is prepared.
@@ -85,7 +85,7 @@ namespace UAEOffersApp.Droid
                 else
                 {
                     // Not loaded yet, so show the ad as soon as loading finishes.
-                    intlistener.AdLoaded += () =>
+                    fullScreenAdListener.AdLoaded += () =>
                     {
                         if (fullScreenAd.IsLoaded)
                         {
@@ -98,11 +98,11 @@ namespace UAEOffersApp.Droid
 
             // Each message replaces the ad and listener, dropping any handlers attached to the old
             // listener.
-            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "InitilizeFUllScreenAd", (sender, args) =>
+            MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "InitializeFullScreenAd", (sender, args) =>
             {
-                fullScreenAd = AdWrapper.ConstructFullPageAdd(this, Constants.AdMob_FullScreenAdId);
-                intlistener = new FullScreenAdListener();
-                fullScreenAd.AdListener = intlistener;
+                fullScreenAd = AdWrapper.ConstructFullPageAd(this, Constants.AdMob_FullScreenAdId);
+                fullScreenAdListener = new FullScreenAdListener();
+                fullScreenAd.AdListener = fullScreenAdListener;
                 var adRequestbuilder = new AdRequest.Builder();
                 var adRequest = adRequestbuilder.Build();
                 fullScreenAd.LoadAd(adRequest);

@@ -73,7 +73,7 @@ namespace UAEOffersApp.ViewModels
         {
             if (canShowAd)
             {
-                MessagingCenter.Send(this, "FUllScreenAd", "");
+                MessagingCenter.Send(this, "FullScreenAd", "");
                 canShowAd = false;
             }
         }
@@ -91,7 +91,7 @@ namespace UAEOffersApp.ViewModels
             }
             canShowAd = true;
             adCounter =0;
-            MessagingCenter.Send(this, "InitilizeFUllScreenAd", "");
+            MessagingCenter.Send(this, "InitializeFullScreenAd", "");
         }
         #endregion
     }
