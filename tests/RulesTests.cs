@@ -116,7 +116,7 @@ namespace UAEOffersApp.Tests
 
             post.SetCategoryReference();
 
-            Assert.Equal("Cricket, IPL", post.CategoryDiplayText);
+            Assert.Equal("Cricket, IPL", post.CategoryDisplayText);
             Assert.Equal(3549, post.Category.Id);
         }
     }

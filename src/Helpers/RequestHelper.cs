@@ -68,7 +68,7 @@ namespace UAEOffersApp.Helpers
                         Id = p["id"].Value,
                         PublishedDate = p["date"].Value,
                         Title = WebUtility.HtmlDecode(p["title"]["rendered"].Value.ToString()),
-                        authorMeta = p["author_meta"]["display_name"],
+                        AuthorName = p["author_meta"]["display_name"],
                         Content = p["content"]["rendered"].Value,
                         Link = p["link"].Value,
                         CategoryIds = new List<int>(),

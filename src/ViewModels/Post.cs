@@ -18,21 +18,21 @@ namespace UAEOffersApp.ViewModels
         public List<int> StoreIds { get; set; }
 
         public DateTime PublishedDate { get; set; }
-        private string _categoryName;
-        public string CategoryDiplayText { 
-            get => _categoryName; 
+        private string _categoryDisplayText;
+        public string CategoryDisplayText { 
+            get => _categoryDisplayText; 
             set { 
-                _categoryName = value;
+                _categoryDisplayText = value;
                 RaisePropertyChanged();
             } 
         }
         public long Id { get; set; }
-        public string authorMeta { get; set; }
+        public string AuthorName { get; set; }
         public string Title { get; set; }
         public string Link { get; set; }
         public string Content { get; set; }
         public string OfferLink { get; set; }
-        public bool IsOfferLinkAvilable => !string.IsNullOrEmpty(OfferLink);
+        public bool IsOfferLinkAvailable => !string.IsNullOrEmpty(OfferLink);
         public string FeaturedImage { get; set; }
         public Category Category { get => _category; set { _category = value; RaisePropertyChanged(); } }
 
@@ -49,7 +49,7 @@ namespace UAEOffersApp.ViewModels
 
         /// <summary>
         /// Requires CategoryIds to be non-null; an empty list leaves Category and
-        /// CategoryDiplayText unchanged.
+        /// CategoryDisplayText unchanged.
         /// </summary>
         public void SetCategoryReference()
         {
@@ -67,7 +67,7 @@ namespace UAEOffersApp.ViewModels
                     if(cat!=null)
                     categoryNames.Add(cat.Name);
                 }
-                CategoryDiplayText = string.Join(", ", categoryNames);
+                CategoryDisplayText = string.Join(", ", categoryNames);
             }
         }
     }

@@ -64,12 +64,12 @@ namespace UAEOffersApp.Views
 
             string html = string.Format (template,
                 offer.Title,
-                offer.Category == null ? "" : offer.CategoryDiplayText,
+                offer.Category == null ? "" : offer.CategoryDisplayText,
                 DateToStringConverter.ConvertDate (offer.PublishedDate),
                 offer.Content,
-                offer.CategoryDiplayText,
+                offer.CategoryDisplayText,
                 imageUrl,
-                offer.authorMeta,
+                offer.AuthorName,
                 imageHeight);
 
             var source = new HtmlWebViewSource { Html = html };
