@@ -1,4 +1,5 @@
 using System;
+using UAEOffersApp.Common;
 using UAEOffersApp.ViewModels;
 using Xamarin.Forms;
 
@@ -12,10 +13,10 @@ namespace UAEOffersApp.Helpers
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
             // Assumes every item is a Post; other types throw on the cast.
-            var FeaturedPost = (Post)item;
+            var post = (Post)item;
             // Featured needs a resolved Category as well as id 3549, so it falls back to the
             // default template until categories load.
-            if(FeaturedPost.Category != null && FeaturedPost.CategoryIds.Contains(3549))
+            if(post.Category != null && post.CategoryIds.Contains(Constants.Featured_Post_Category_Id))
             {
                 return FeaturedDataTemplate;
             }

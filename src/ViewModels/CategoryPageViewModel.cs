@@ -157,7 +157,7 @@ namespace UAEOffersApp.ViewModels
             // Attempt to read from local storage
             if (!refreshFromServer)
             {
-                var jsonValue = DependencyService.Get<ISaveAndLoad>().LoadText("categories.txt");
+                var jsonValue = DependencyService.Get<ISaveAndLoad>().LoadText(Constants.Key_CategoryDb);
                 if (!string.IsNullOrEmpty(jsonValue))
                 {
                     data = JsonConvert.DeserializeObject<List<Category>>(jsonValue);
@@ -196,7 +196,7 @@ namespace UAEOffersApp.ViewModels
             if (!loadedFromLocalDb)
             {
                 var jsonValue = JsonConvert.SerializeObject(data);
-                DependencyService.Get<ISaveAndLoad>().SaveText("categories.txt", jsonValue);
+                DependencyService.Get<ISaveAndLoad>().SaveText(Constants.Key_CategoryDb, jsonValue);
             }
         }
 
