@@ -50,8 +50,7 @@ namespace UAEOffersApp
 
         public async void LoadNotificationPostAsync(string postId)
         {
-            var p = await RequestHelper.GetPosts(1, null, postId);
-            var posts = p;
+            var posts = await RequestHelper.GetPosts(1, null, postId);
             if (!posts.Any())
             {
                 return;

@@ -33,9 +33,9 @@ namespace UAEOffersApp.Converters
         {
             //For converting based on UTC 
             var istZone = TimeZoneInfo.FindSystemTimeZoneById("Asia/Kolkata");
-            var appLaunchTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, istZone);
+            var currentTime = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, istZone);
 
-            var diff = appLaunchTime - date;
+            var diff = currentTime - date;
             if (diff.Days > 365)
             {
                 // Years and months round up on any remainder, so 400 days gives 2 years and 31

@@ -35,9 +35,9 @@ namespace UAEOffersApp.Droid
 
             var requestbuilder = new AdRequest.Builder();
 
-            var layoutParams1 = new global::Android.Widget.LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
+            var layoutParams = new global::Android.Widget.LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
                 ViewGroup.LayoutParams.WrapContent);
-            adView.LayoutParameters = layoutParams1;
+            adView.LayoutParameters = layoutParams;
             adView.LoadAd(requestbuilder.Build());
 
             return adView;

@@ -34,26 +34,24 @@ namespace UAEOffersApp.Droid
 
             base.OnCreate(bundle);
 
-            int versioncode = ApplicationContext.PackageManager
-                        .GetPackageInfo(ApplicationContext.PackageName, 0).VersionCode;
-
             UAEOffersApp.Helpers.RequestHelper.VersionName = ApplicationContext.PackageManager
                         .GetPackageInfo(ApplicationContext.PackageName, 0).VersionName;
            
-            UAEOffersApp.Helpers.RequestHelper.VersionCode = versioncode;
+            UAEOffersApp.Helpers.RequestHelper.VersionCode = ApplicationContext.PackageManager
+                        .GetPackageInfo(ApplicationContext.PackageName, 0).VersionCode;
 
             firebaseAnalytics = FirebaseAnalytics.GetInstance(this);
             Xamarin.Forms.Forms.Init(this, bundle);
             // A notification extra, if any, is handed to the Forms app before it loads.
             var id = Intent.GetStringExtra("id");
-            App formssApp = new App();
-            formssApp.NotificationInfo = id;
+            App formsApp = new App();
+            formsApp.NotificationInfo = id;
             // Ads are initialised before LoadApplication, so pages can request ads as soon as they
             // appear.
             MobileAds.Initialize(ApplicationContext, Constants.AdMob_AppId);
             CrossPushNotification.Initialize<CrossPushNotificationListener>(Constants.Push_SenderId);
 
-            LoadApplication(formssApp);
+            LoadApplication(formsApp);
             SubscribeAnalyticsEvents();
             MessagingCenter.Subscribe<OfferDetailsPageViewModel, string>(this, "InvokeShare", (sender, args) =>
             {

@@ -167,7 +167,7 @@ namespace UAEOffersApp.Helpers
                     break;
             }
 
-            var Channels = "";
+            var channels = "";
 
             var deviceName = RequestHelper.DeviceName;
 
@@ -176,7 +176,7 @@ namespace UAEOffersApp.Helpers
                     "http://offers.example/push/",
                     Uri.EscapeDataString(token),
                     tokenDeviceType,
-                    Channels,
+                    channels,
                     Uri.EscapeDataString(deviceName)), false);
         }
 
