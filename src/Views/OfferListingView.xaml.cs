@@ -18,8 +18,8 @@ namespace UAEOffersApp.Views
         {
             InitializeComponent();
             // Each appearing row is checked for paging.
-            OfferList.ItemAppearing += InfiniteListView_ItemAppearing;
-            OfferList.ItemDisappearing -= InfiniteListView_ItemAppearing;
+            OfferList.ItemAppearing += OfferList_ItemAppearing;
+            OfferList.ItemDisappearing -= OfferList_ItemAppearing;
         }
 
 
@@ -42,7 +42,7 @@ namespace UAEOffersApp.Views
 
 
 
-        void InfiniteListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
+        void OfferList_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             var items = OfferList.ItemsSource as System.Collections.IList;
             // Pages only when fewer than six items are loaded or the second-to-last item appears,
