@@ -100,7 +100,7 @@ namespace UAEOffersApp.ViewModels
 
                        if (g.IsSelected)
                        {
-                            // Insert the tapped categroy itself on top
+                            // Insert the tapped category itself on top
                             g.Add(g.Parent);
                            // Only categories whose Id is in MenuCategoryList are listed;
                            // Convert.ToInt32 throws OverflowException for an Id outside the int
