@@ -124,7 +124,7 @@ namespace UAEOffersApp.ViewModels
             IsBusy = true;
             // Runs the load off the UI thread; the task is not awaited, so IsBusy set here stays
             // true until the UI-thread callback clears it.
-            Task.Run(async () =>
+            _ = Task.Run(async () =>
             {
                 FetchCategoriesFromServer();
             }).ConfigureAwait(false);
@@ -144,7 +144,7 @@ namespace UAEOffersApp.ViewModels
                 IsBusy = true;
             });
            
-            Task.Run(async () =>
+            _ = Task.Run(async () =>
             {
                 FetchCategoriesFromServer(true);
             }).ConfigureAwait(false);
